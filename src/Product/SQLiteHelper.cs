@@ -34,7 +34,7 @@ namespace Garretor.Product
         {
             // The database file sits in the process's current working directory, which may differ
             // from the executable folder.
-            return @"data source=" + Environment.CurrentDirectory + "\\" + dbName + ";version=3;";
+            return @"data source=" + System.IO.Path.Combine(Environment.CurrentDirectory, dbName) + ";version=3;";
         }
 
         /// <summary>

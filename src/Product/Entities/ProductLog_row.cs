@@ -1,4 +1,3 @@
-using Garretor.Dispenser.Enums;
 using Garretor.Product.Enums;
 using Garretor.Entities;
 

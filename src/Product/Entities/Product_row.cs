@@ -1,4 +1,3 @@
-using Garretor.Dispenser.Enums;
 using System;
 using Garretor.Entities;
 using Garretor.Product.Enums;

@@ -1,4 +1,3 @@
-using FreeSql.Internal.Model;
 using Garretor.Dispenser;
 using Garretor.Logging;
 using Garretor.Product.Entities;

@@ -373,13 +373,13 @@ namespace Garretor.Product.Helper
             }
 
             // The address is encoded as byte.bit, with the fraction read as hundredths. For
-            // example 3.10 gives byte 3 and bit 10, which becomes byte 4, bit 2. Float rounding
-            // can make hundredths come out one lower.
+            // example 3.10 gives byte 3 and bit 10, which becomes byte 4, bit 2. The hundredths
+            // are rounded, since a float holds 2.03 as a little less.
             float fAddr = desribe.Address;
 
             int iAddr = (int)fAddr;
 
-            int bit = (int)((fAddr - iAddr) * 100);
+            int bit = (int)Math.Round((fAddr - iAddr) * 100);
 
             iAddr += bit / 8;
 

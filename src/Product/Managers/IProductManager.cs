@@ -1,4 +1,3 @@
-using Garretor.Dispenser.Enums;
 using Garretor.Dispenser.Managers.SQLiteManagers;
 using Garretor.Product.Entities;
 using System.Threading.Tasks;

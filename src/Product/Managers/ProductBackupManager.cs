@@ -1,5 +1,4 @@
 using FreeSql;
-using Garretor.Dispenser.Helper;
 using Garretor.Dispenser.Managers.SQLiteManagers;
 using Garretor.Product.Entities;
 using Garretor.Repositories;

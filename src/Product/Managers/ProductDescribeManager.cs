@@ -4,7 +4,6 @@ using Garretor.Repositories;
 using Microsoft.Extensions.Logging;
 using System.Data.Common;
 using Garretor.Dispenser;
-using Garretor.Dispenser.Helper;
 using Garretor.Dispenser.Managers.SQLiteManagers;
 
 namespace Garretor.Product.Managers

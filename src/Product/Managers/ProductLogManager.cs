@@ -1,4 +1,3 @@
-using Garretor.Dispenser.Helper;
 using Garretor.Dispenser.Managers.SQLiteManagers;
 using Garretor.Product.Entities;
 using Garretor.Repositories;

@@ -1,9 +1,7 @@
 using FreeSql;
 using Garretor.Dispenser;
-using Garretor.Dispenser.Helper;
 using Garretor.Dispenser.Managers.SQLiteManagers;
 using Garretor.Product.Entities;
-using Garretor.Product.ISQLManager;
 using Garretor.Repositories;
 using Microsoft.Extensions.Logging;
 using System;
