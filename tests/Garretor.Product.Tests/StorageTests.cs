@@ -93,7 +93,7 @@ namespace Garretor.Product.Tests
 
             Assert.True(await BackupBLL.SaveBackupAsync(manager, product, "before change"));
             Assert.False(await BackupBLL.SaveBackupAsync(null, product));
-            product.Data[0] = 9;
+            Assert.NotSame(product.Data, BackupBLL.CreateBackup(product).Data);
 
             var backup = _freeSql.Select<ProductBackup_row>().ToList().Single();
             Assert.NotEqual(5, backup.Id);
