@@ -63,11 +63,14 @@ namespace Garretor.Product
                 return await _productBackupManager.InsertAsync(CreateBackup(product, logInfo))
                 .ContinueWith(x =>
                 {
-                    // A faulted insert is turned into false here, so its exception is never
-                    // observed by the caller.
+                    // A faulted insert is logged and turned into false here.
                     if (x.Status == TaskStatus.RanToCompletion)
                     {
                         return true;
+                    }
+                    if (x.IsFaulted)
+                    {
+                        _logger?.LogError(x.Exception.GetBaseException(), x.Exception.GetBaseException().Message);
                     }
 
                     return false;

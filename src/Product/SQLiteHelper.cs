@@ -49,11 +49,12 @@ namespace Garretor.Product
             try
             {
                 connection.Open();
-                SQLiteDataReader myReader = cmd.ExecuteReader();
+                SQLiteDataReader myReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 return myReader;
             }
             catch (System.Data.SQLite.SQLiteException e)
             {
+                connection.Dispose();
                 // Rethrowing keeps only the message, so the SQLite error code and inner stack are
                 // lost.
                 throw new Exception(e.Message);

@@ -5,6 +5,7 @@ using Garretor.Product.Helper;
 using Garretor.Product.Managers;
 using Garretor.Repositories;
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -173,6 +174,19 @@ namespace Garretor.Product.Tests
         {
             var dbName = $"ProductLog-{Guid.NewGuid():N}.db";
             var helper = new SQLiteHelper(dbName);
+            var open = new HashSet<object>();
+            SQLiteConnectionEventHandler onChanged = (sender, e) =>
+            {
+                if (e.EventType == SQLiteConnectionEventType.Opened && ((SQLiteConnection)sender).ConnectionString.Contains(dbName))
+                {
+                    open.Add(sender);
+                }
+                else if (e.EventType == SQLiteConnectionEventType.Closed)
+                {
+                    open.Remove(sender);
+                }
+            };
+            SQLiteConnection.Changed += onChanged;
             try
             {
                 helper.ExecuteSql("CREATE TABLE Log (Text TEXT)");
@@ -183,10 +197,13 @@ namespace Garretor.Product.Tests
                     Assert.True(reader.Read());
                     Assert.Equal("it's loaded", reader.GetString(0));
                 }
+                Assert.Throws<Exception>(() => helper.ExecuteReader("SELECT Text FROM Missing"));
                 Assert.True(File.Exists(Path.Combine(Environment.CurrentDirectory, dbName)));
+                Assert.Empty(open);
             }
             finally
             {
+                SQLiteConnection.Changed -= onChanged;
                 File.Delete(Path.Combine(Environment.CurrentDirectory, dbName));
             }
         }

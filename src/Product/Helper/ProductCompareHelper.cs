@@ -2,6 +2,7 @@ using Garretor.Product.Entities;
 using Garretor.Dispenser.ProductBackup;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -555,8 +556,8 @@ namespace Garretor.Product.Helper
                                 if (lineContents != null && lineContents.Length > 3)
                                 {
                                     // Single quotes around the address are stripped. An empty
-                                    // address becomes 0. float.Parse uses the current culture, and
-                                    // a failure sends the line to errLines.
+                                    // address becomes 0. The address is read with a dot as the
+                                    // decimal point, and a failure sends the line to errLines.
                                     string addr = lineContents[1]?.Trim('\'');
                                     if (string.IsNullOrEmpty(addr)) { addr = "0"; }
                                     string type = lineContents[2];
@@ -564,7 +565,7 @@ namespace Garretor.Product.Helper
                                     result.Add(new ProductDescribe_view()
                                     {
                                         SN = id++,
-                                        Address = float.Parse(addr),
+                                        Address = float.Parse(addr, CultureInfo.InvariantCulture),
                                         Type = type,
                                         Description = lineContents[3],
                                     });
@@ -600,7 +601,7 @@ namespace Garretor.Product.Helper
                                     {
                                         SN = id++,
                                         FieldName = fName,
-                                        Address = float.Parse(addr),
+                                        Address = float.Parse(addr, CultureInfo.InvariantCulture),
                                         Type = type,
                                         Description = lineContents[4],
                                     });
