@@ -204,8 +204,6 @@ namespace Garretor.Product.Helper
             //长度不同时，描述多出的数据
             if (leftLen < rightLen)
             {
-                // The start offset goes into the fifth argument and the extra length into the
-                // sixth; AddLastResult names them dtLenL and leftLen, in that order.
                 int dtLenL = rightLen - leftLen;
                 AddLastResult(leftArray, rightArray, result, fieldName, leftLen, dtLenL);
             }
@@ -217,52 +215,51 @@ namespace Garretor.Product.Helper
         }
 
         /// <summary>
-        /// Describes the trailing bytes that only the longer array has; the sixth parameter is the
-        /// count and the fifth is the start offset.
+        /// Describes the trailing bytes that only the longer array has.
         /// </summary>
         static void AddLastResult(
             byte[] leftArray,
             byte[] rightArray,
             List<ProductCompareResult> result,
             string fieldName,
-            int dtLenL,
-            int leftLen)
+            int startAddr,
+            int length)
         {
             // Counts of 1 to 8 are split into typed chunks; any larger count becomes a single
             // "<n>Bytes" entry, whose type GetValueFromByteArray reads as N/A or empty.
-            switch (leftLen)
+            switch (length)
             {
                 case 8:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "Lng");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "Lng");
                     break;
                 case 7:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "L");
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL + 4, "S");
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL + 6, "BYTE");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "L");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr + 4, "S");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr + 6, "BYTE");
                     break;
                 case 6:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "L");
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL + 4, "S");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "L");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr + 4, "S");
                     break;
                 case 5:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "L");
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL + 4, "BYTE");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "L");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr + 4, "BYTE");
                     break;
                 case 4:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "L");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "L");
                     break;
                 case 3:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "S");
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL + 2, "BYTE");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "S");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr + 2, "BYTE");
                     break;
                 case 2:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "S");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "S");
                     break;
                 case 1:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, "BYTE");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, "BYTE");
                     break;
                 default:
-                    AddResult(result, leftArray, rightArray, fieldName, dtLenL, $"{leftLen}Bytes");
+                    AddResult(result, leftArray, rightArray, fieldName, startAddr, $"{length}Bytes");
                     break;
             }
         }
