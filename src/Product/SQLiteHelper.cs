@@ -49,8 +49,7 @@ namespace Garretor.Product
             try
             {
                 connection.Open();
-                SQLiteDataReader myReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
-                return myReader;
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
             }
             catch (System.Data.SQLite.SQLiteException e)
             {

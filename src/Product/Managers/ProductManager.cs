@@ -34,13 +34,11 @@ namespace Garretor.Product.Managers
 
         public async Task<Product_row> InsertProductAsync(Product_row product)
         {
-            var ret = await _repository.InsertAsync(product);
-            return ret;
+            return await _repository.InsertAsync(product);
         }
         public async Task<int> UpdateProductAsync(Product_row product)
         {
-            var ret = await _repository.UpdateAsync(product);
-            return ret;
+            return await _repository.UpdateAsync(product);
         }
 
         /// <summary>
@@ -58,12 +56,12 @@ namespace Garretor.Product.Managers
                 {//事务
                     // First unloads every loaded product; the StateDelete check adds nothing once
                     // State equals 1.
-                    int numrows = _freeSql.Update<Product_row>()
+                    _freeSql.Update<Product_row>()
                          .Set(x => x.State, StateUnLoaded)
                          .Where(x => x.State == StateLoaded && x.State != StateDelete)
                          .ExecuteAffrows();
                     // An unknown id still commits and returns true, leaving no product loaded.
-                    numrows = _freeSql.Update<Product_row>()
+                    _freeSql.Update<Product_row>()
                          .Set(x => x.State, StateLoaded)
                          .Set(x => x.UpdateTime, DateTime.Now)
                          .Set(x => x.LoadUserId, userId)
