@@ -391,7 +391,7 @@ namespace Garretor.Product.Helper
                     if (iAddr < data.Length)
                     {
                         var d = data[iAddr];
-                        byte t = (byte)((1) << (bit));
+                        byte t = (byte)(1 << bit);
                         if ((d & t) > 0) result = "true";
                         else result = "false";
                     }
@@ -477,7 +477,7 @@ namespace Garretor.Product.Helper
                     // shows as an empty string.
                     if (iAddr < data.Length)
                     {
-                        result = "N/A"; ;
+                        result = "N/A";
                     }
                     else
                     {
